@@ -1,0 +1,1 @@
+<%@ Page Language="C#" CodeBehind="getbasicdata.aspx.cs" Inherits="getBasicData" %>
