@@ -89,9 +89,9 @@ public partial class getBasicData : LORVETRO.BasePageUI
         }
         catch (Exception Ex)
         {
-            // Any failure is only logged, so the caller gets an empty or partial response rather
-            // than an error status.
+            // Any failure is logged and answered with an error status and no file.
             ErrorLog.WriteLog("getBasicData", "Page_Load", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, Ex);
+            Response.StatusCode = 500;
         }
     }
 

@@ -56,8 +56,12 @@ public class PageTests
     {
         var log = Path.Combine(AppContext.BaseDirectory, "../../../../ErrorLog.txt");
         var logged = File.Exists(log) ? File.ReadAllLines(log).Length : 0;
-        Assert.Equal("", await Body(await Get("exchange=NSE&token=D&period=hourly")));
+        var response = await Get("exchange=NSE&token=D&period=hourly");
+        Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
+        Assert.Equal("", await Body(response));
         Assert.Contains("\tgetBasicData\tPage_Load\t", File.ReadAllLines(log).Skip(logged).Single());
-        Assert.Equal("", await Body(await Get("exchange=NSE&token=D&period=daily", signIn: false)));
+        response = await Get("exchange=NSE&token=D&period=daily", signIn: false);
+        Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
+        Assert.Equal("", await Body(response));
     }
 }
