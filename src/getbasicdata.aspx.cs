@@ -36,7 +36,7 @@ public partial class getBasicData : LORVETRO.BasePageUI
                 
                 // GetFrequency returns -2 for a missing or unknown period, which is not -1, so it
                 // takes this branch and passes "-2" as the frequency.
-                oDTChart = oCharts.GetHistoricData(sMarketSegmentId, sToken, nFrequency.ToString().Trim(), -1, "0").Tables[0];
+                oDTChart = oCharts.GetHistoricData(sMarketSegmentId, sToken, nFrequency.ToString(), -1, "0").Tables[0];
             }
             else
             {
@@ -102,7 +102,7 @@ public partial class getBasicData : LORVETRO.BasePageUI
         // without a null check.
         if (Request.QueryString[key] != null)
         {
-            retVal = Request.QueryString[key].ToString();
+            retVal = Request.QueryString[key];
         }
 
         return retVal;
